@@ -39,7 +39,7 @@ namespace AM.Reporting.Summary
                 }
 
                 var from = syncTime.SyncDateTime;
-                var usages = db.ApplicationUsages.Where(u => u.TenantId == tenantId && u.Date >= from && u.Date < today).ToList();
+                var usages = db.ApplicationUsages.AsNoTracking().Where(u => u.TenantId == tenantId && u.Date >= from && u.Date < today).ToList();
                 foreach (var uses in usages.GroupBy(u => new { u.EnvironmentId, u.ApplicationPath, u.Date.Date }))
                 {
                     db.Add(new ApplicationUsageSummaryDbModel
